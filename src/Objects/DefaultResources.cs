@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace CYDARIX.Objects
+{
+    [CreateAssetMenu]
+    public class DefaultResources : ScriptableObject
+    {
+        public GameObject defaultVisualPrefab;
+    }
+}
