@@ -56,7 +56,7 @@ namespace CYDARIX
 
         public void Talk(SayNode sayNode)
         {
-            Talk(sayNode.Emojis, true);
+            Talk(sayNode.Emojis, true, sayNode.emojiWaitAmountMult);
         }
 
         /// <summary>

@@ -183,6 +183,9 @@ namespace CYDARIX
                             else
                                 npc.human.lookedTrans = ParserManager.Instance.LastTalkedNpc.npc.human.visual.headTrans;
                             break;
+                        case LookAtNode.LookAtEnum.Label:
+                            npc.human.lookedTrans = ParserManager.Instance.GetObjectByLabel(lookAtNode.label).transform;
+                            break;
                     }
 
                     // Persisted looks and kept face changes overwrite the saved values, so they
