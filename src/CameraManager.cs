@@ -42,7 +42,6 @@ namespace CYDARIX
             else if (currentFocusTrans)
                 target = currentFocusTrans.position;
             target = Flat(target);
-            _viewPoint = target;
 
             Transform camTrans = cam.transform;
             camTrans.position = Vector3.Lerp(camTrans.position, target + offset, followLerpSpeed * Time.deltaTime);

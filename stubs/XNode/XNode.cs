@@ -12,29 +12,28 @@ namespace XNode
         public enum ConnectionType { Multiple, Override }
 
         [AttributeUsage(AttributeTargets.Field)]
-        public class InputAttribute : Attribute
+        public abstract class PortAttribute : Attribute
         {
             public ShowBackingValue backingValue;
             public ConnectionType connectionType;
 
-            public InputAttribute(ShowBackingValue backingValue = ShowBackingValue.Unconnected, ConnectionType connectionType = ConnectionType.Multiple)
+            protected PortAttribute(ShowBackingValue backingValue, ConnectionType connectionType)
             {
                 this.backingValue = backingValue;
                 this.connectionType = connectionType;
             }
         }
 
-        [AttributeUsage(AttributeTargets.Field)]
-        public class OutputAttribute : Attribute
+        public class InputAttribute : PortAttribute
         {
-            public ShowBackingValue backingValue;
-            public ConnectionType connectionType;
+            public InputAttribute(ShowBackingValue backingValue = ShowBackingValue.Unconnected, ConnectionType connectionType = ConnectionType.Multiple)
+                : base(backingValue, connectionType) { }
+        }
 
+        public class OutputAttribute : PortAttribute
+        {
             public OutputAttribute(ShowBackingValue backingValue = ShowBackingValue.Unconnected, ConnectionType connectionType = ConnectionType.Multiple)
-            {
-                this.backingValue = backingValue;
-                this.connectionType = connectionType;
-            }
+                : base(backingValue, connectionType) { }
         }
 
         public class CreateNodeMenuAttribute : Attribute
@@ -62,10 +61,8 @@ namespace XNode
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    var i = f.GetCustomAttribute<InputAttribute>();
-                    var o = f.GetCustomAttribute<OutputAttribute>();
-                    if (i != null) _ports[f.Name] = new NodePort(f.Name, this, true, i.connectionType);
-                    else if (o != null) _ports[f.Name] = new NodePort(f.Name, this, false, o.connectionType);
+                    var port = f.GetCustomAttribute<PortAttribute>();
+                    if (port != null) _ports[f.Name] = new NodePort(f.Name, this, port is InputAttribute, port.connectionType);
                 }
             }
             Init();
