@@ -57,7 +57,7 @@ namespace Tests
                 .Where(r => r.sprite).All(r => r.transform.position.x < bob.transform.position.x);
             Assert.Equal(new[] { "Parser:Bob at OnTalkedNode" }, Stack());
 
-            Assert.Equal(new[] { "heart" }, Sounds(Session.Run("tap", "wait 3")));
+            Assert.Equal(new[] { "heart", "star" }, Sounds(Session.Run("tap", "wait 3")));
             Assert.Equal((Eyes.Happy, Mouths.Laugh), (face.currEye, face.currMouth));
             Assert.Equal(new[] { "sun" }, Sounds(Session.Run("tap", "wait 2")));
             Assert.Same(Npc("Alice").transform, bob.human.lookedTrans);
@@ -247,7 +247,6 @@ namespace Tests
             Assert.Equal(0.3 + 0.5, t[2] - t[1], Frame);
             Assert.Equal(0.3 + 0.6, t[3] - t[2], Frame);
             var slow = says.Single(s => s.emojiWaitAmountMult == 2);
-            slow.Emojis = new[,] { { E("heart"), E("star") } };
             anim.Talk(slow);
             var s2 = SoundTimes(2);
             Assert.Equal(2 * (t[1] - t[0]), s2[1] - s2[0], Frame);
