@@ -4,9 +4,9 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InQuart, OutQuart, InOutQuart }
-    public enum LoopType { Restart, Yoyo, Incremental }
-    public enum UpdateType { Normal, Late, Fixed }
+    public enum Ease { Unset, Linear, OutQuad, InQuart, OutQuart }
+    public enum LoopType { Restart, Yoyo }
+    public enum UpdateType { Normal, Fixed }
     public delegate void TweenCallback();
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
@@ -44,11 +44,8 @@ namespace DG.Tweening
             switch (e)
             {
                 case Ease.Linear: return x;
-                case Ease.InQuad: return x * x;
-                case Ease.InOutQuad: return x < 0.5f ? 2 * x * x : 1 - 2 * y * y;
                 case Ease.InQuart: return x * x * x * x;
                 case Ease.OutQuart: return 1 - y * y * y * y;
-                case Ease.InOutQuart: return x < 0.5f ? 8 * x * x * x * x : 1 - 8 * y * y * y * y;
                 default: return 1 - y * y;
             }
         }
@@ -158,7 +155,7 @@ namespace DG.Tweening
         internal override void Apply(int loop, float pos, int mode)
         {
             float f = duration > 0 ? TweenEngine.Eval(ease, pos / duration) : 1;
-            set(lerp(from, to, loopType == LoopType.Incremental ? f + loop : f));
+            set(lerp(from, to, f));
         }
     }
 

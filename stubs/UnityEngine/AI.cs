@@ -13,7 +13,7 @@ namespace UnityEngine.AI
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition };
+            hit = new NavMeshHit();
             return true;
         }
     }
@@ -25,6 +25,5 @@ namespace UnityEngine.AI
 
     public struct NavMeshHit
     {
-        public Vector3 position;
     }
 }

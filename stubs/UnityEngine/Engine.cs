@@ -165,7 +165,6 @@ namespace UnityEngine
             frame++;
             now += dt;
             Input.down = Input.pressed && !_wasPressed;
-            Input.up = !Input.pressed && _wasPressed;
             _wasPressed = Input.pressed;
 
             foreach (var load in loads.ToList())
@@ -195,7 +194,7 @@ namespace UnityEngine
             doomed.Clear();
             all.RemoveAll(c => c.destroyed);
             objects.RemoveAll(o => o.destroyed);
-            Input.down = Input.up = false;
+            Input.down = false;
         }
 
         private static void Build(int index)
@@ -315,8 +314,6 @@ namespace UnityEngine
 
         internal static T Clone<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
         {
-            if (original is ScriptableObject)
-                return (T)original.GetType().GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
             var source = original as GameObject ?? (original as Component).gameObject;
             var map = new Dictionary<Object, Object>();
             _suspended++;

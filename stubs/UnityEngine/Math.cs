@@ -10,24 +10,17 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static readonly Vector2 zero = new(0, 0), one = new(1, 1), up = new(0, 1), down = new(0, -1),
-            left = new(-1, 0), right = new(1, 0);
+            right = new(1, 0);
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => Sqrt(sqrMagnitude);
         public Vector2 normalized => ((Vector3)this).normalized;
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Clamp01(t);
-        public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
         public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
-        public static Vector2 operator -(Vector2 a) => new(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float f) => new(a.x * f, a.y * f);
-        public static Vector2 operator *(float f, Vector2 a) => a * f;
         public static Vector2 operator /(Vector2 a, float f) => new(a.x / f, a.y / f);
-        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
         public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
-        public override string ToString() => Invariant($"({x:F2}, {y:F2})");
     }
 
     public struct Vector3
@@ -35,7 +28,7 @@ namespace UnityEngine
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public Vector3(float x, float y) : this(x, y, 0) { }
-        public static readonly Vector3 zero = new(0, 0, 0), one = new(1, 1, 1), up = new(0, 1, 0), down = new(0, -1, 0),
+        public static readonly Vector3 zero = new(0, 0, 0), one = new(1, 1, 1), up = new(0, 1, 0),
             left = new(-1, 0, 0), right = new(1, 0, 0), forward = new(0, 0, 1), back = new(0, 0, -1);
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => Sqrt(sqrMagnitude);
@@ -46,8 +39,6 @@ namespace UnityEngine
             new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Clamp01(t);
         public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
-        public static Vector3 MoveTowards(Vector3 a, Vector3 b, float d) =>
-            (b - a).magnitude <= d ? b : a + (b - a).normalized * d;
         public static Vector3 ClampMagnitude(Vector3 v, float m) => v.sqrMagnitude > m * m ? v.normalized * m : v;
         public static float Angle(Vector3 a, Vector3 b) => Atan2(Cross(a, b).magnitude, Dot(a, b)) * Rad2Deg;
         public static float SignedAngle(Vector3 a, Vector3 b, Vector3 axis) =>
@@ -59,7 +50,6 @@ namespace UnityEngine
                 Mathf.SmoothDamp(c.y, t.y, ref v.y, time, maxSpeed, dt), Mathf.SmoothDamp(c.z, t.z, ref v.z, time, maxSpeed, dt));
         public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float f) => new(a.x * f, a.y * f, a.z * f);
         public static Vector3 operator *(float f, Vector3 a) => a * f;
         public static Vector3 operator /(Vector3 a, float f) => new(a.x / f, a.y / f, a.z / f);
@@ -90,7 +80,6 @@ namespace UnityEngine
                 if (Abs(s) > 0.99999f) return new(W(Sign(s) * PI / 2), W(Atan2(2 * (w * y - x * z), 1 - 2 * (y * y + z * z))), 0);
                 return new(W(MathF.Asin(s)), W(Atan2(2 * (x * z + w * y), xx - 2 * y * y)), W(Atan2(2 * (x * y + w * z), xx - 2 * z * z)));
             }
-            set { this = Euler(value); }
         }
         static float W(float rad) => Repeat(rad * Rad2Deg, 360) % 360;
         public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
@@ -136,8 +125,6 @@ namespace UnityEngine
             Vector3 u = new Vector3(q.x, q.y, q.z), t = 2 * Vector3.Cross(u, v);
             return v + q.w * t + Vector3.Cross(u, t);
         }
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
     }
 
     public struct Color
@@ -145,53 +132,31 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static readonly Color white = new(1, 1, 1), black = new(0, 0, 0), red = new(1, 0, 0), green = new(0, 1, 0),
-            blue = new(0, 0, 1), clear = new(0, 0, 0, 0), gray = new(.5f, .5f, .5f);
+            gray = new(.5f, .5f, .5f);
         public static Color Lerp(Color p, Color q, float t) =>
             new(Mathf.Lerp(p.r, q.r, t), Mathf.Lerp(p.g, q.g, t), Mathf.Lerp(p.b, q.b, t), Mathf.Lerp(p.a, q.a, t));
-        public static Color operator *(Color p, Color q) => new(p.r * q.r, p.g * q.g, p.b * q.b, p.a * q.a);
-        public static Color operator *(Color p, float f) => p * new Color(f, f, f, f);
-        public static Color operator *(float f, Color p) => p * f;
-        public static bool operator ==(Color p, Color q) =>
-            new Vector3(p.r - q.r, p.g - q.g, p.b - q.b).sqrMagnitude + (p.a - q.a) * (p.a - q.a) < 1e-10f;
-        public static bool operator !=(Color p, Color q) => !(p == q);
         public override string ToString() => Invariant($"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})");
     }
 
     public static class Mathf
     {
-        public const float PI = MathF.PI, Deg2Rad = PI / 180, Rad2Deg = 180 / PI, Infinity = float.PositiveInfinity,
-            Epsilon = float.Epsilon;
+        public const float PI = MathF.PI, Deg2Rad = PI / 180, Rad2Deg = 180 / PI, Infinity = float.PositiveInfinity;
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
-        public static float Tan(float f) => MathF.Tan(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Abs(float f) => MathF.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
         public static float Min(float a, float b) => a < b ? a : b;
-        public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
-        public static float MoveTowards(float a, float b, float d) => Abs(b - a) <= d ? b : a + Sign(b - a) * d;
         public static float Repeat(float t, float n) => Clamp(t - MathF.Floor(t / n) * n, 0, n);
         public static float DeltaAngle(float a, float b) => Repeat(b - a + 180, 360) - 180;
-        public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
-        public static bool Approximately(float a, float b) => Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8);
         public static float Sign(float f) => f >= 0 ? 1 : -1;
-        public static float Round(float f) => MathF.Round(f);
         public static int RoundToInt(float f) => (int)MathF.Round(f);
-        public static int FloorToInt(float f) => (int)MathF.Floor(f);
-        public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
-        public static float Pow(float f, float p) => MathF.Pow(f, p);
-        public static float Exp(float p) => MathF.Exp(p);
-        public static float SmoothDamp(float c, float t, ref float v, float time, float maxSpeed = Infinity) =>
-            SmoothDamp(c, t, ref v, time, maxSpeed, Time.deltaTime);
         public static float SmoothDamp(float c, float t, ref float v, float time, float maxSpeed, float dt)
         {
             time = Max(1e-4f, time);

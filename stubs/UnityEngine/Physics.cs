@@ -26,7 +26,6 @@ namespace UnityEngine
         public Vector3 position
         {
             get => transform.position;
-            set => transform.position = value;
         }
 
         internal void Simulate(float dt)

@@ -9,9 +9,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Engine.dt;
-        public static float fixedDeltaTime => Engine.dt;
         public static float time => (float)Engine.now;
-        public static int frameCount => Engine.frame;
     }
 
     public static class Debug
@@ -23,11 +21,10 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static bool pressed, down, up;
+        internal static bool pressed, down;
         public static Vector3 mousePosition { get; internal set; }
         public static bool GetMouseButton(int button) => button == 0 && pressed;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
-        public static bool GetMouseButtonUp(int button) => button == 0 && up;
     }
 
     public static class Screen
@@ -47,8 +44,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, int> values = new Dictionary<string, int>();
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) => values[key] = value;
-        public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteAll() => values.Clear();
     }
 
     public static class Resources
@@ -75,7 +70,6 @@ namespace UnityEngine
     public class ExecuteInEditMode : Attribute { }
     public class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
     public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
     public class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 

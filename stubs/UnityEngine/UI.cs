@@ -11,7 +11,7 @@ namespace UnityEngine.UI
 {
     public class CanvasScaler : Behaviour
     {
-        public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+        public enum ScreenMatchMode { MatchWidthOrHeight }
 
         public ScreenMatchMode screenMatchMode = ScreenMatchMode.MatchWidthOrHeight;
         public float matchWidthOrHeight;

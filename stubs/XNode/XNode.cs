@@ -8,7 +8,7 @@ namespace XNode
 {
     public abstract class Node : ScriptableObject
     {
-        public enum ShowBackingValue { Never, Unconnected, Always }
+        public enum ShowBackingValue { Never, Unconnected }
         public enum ConnectionType { Multiple, Override }
 
         [AttributeUsage(AttributeTargets.Field)]
@@ -51,18 +51,16 @@ namespace XNode
             public NodeWidthAttribute(int width) { }
         }
 
-        public NodeGraph graph;
         private readonly Dictionary<string, NodePort> _ports = new Dictionary<string, NodePort>();
 
-        internal void Setup(NodeGraph owner)
+        internal void Setup()
         {
-            graph = owner;
             for (var t = GetType(); t != typeof(Node); t = t.BaseType)
             {
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     var port = f.GetCustomAttribute<PortAttribute>();
-                    if (port != null) _ports[f.Name] = new NodePort(f.Name, this, port is InputAttribute, port.connectionType);
+                    if (port != null) _ports[f.Name] = new NodePort(this, port is InputAttribute, port.connectionType);
                 }
             }
             Init();
@@ -91,20 +89,17 @@ namespace XNode
         private readonly Node.ConnectionType _type;
         private readonly List<NodePort> _links = new List<NodePort>();
 
-        internal NodePort(string fieldName, Node node, bool isInput, Node.ConnectionType type)
+        internal NodePort(Node node, bool isInput, Node.ConnectionType type)
         {
-            this.fieldName = fieldName;
             this.node = node;
             IsInput = isInput;
             _type = type;
         }
 
-        public string fieldName { get; }
         public Node node { get; }
         public bool IsInput { get; }
         public bool IsConnected => _links.Count > 0;
         public NodePort Connection => IsConnected ? _links[0] : null;
-        public int ConnectionCount => _links.Count;
 
         public void Connect(NodePort other)
         {
@@ -131,7 +126,7 @@ namespace XNode
         {
             var n = (T)CreateInstance(typeof(T));
             n.name = typeof(T).Name;
-            n.Setup(this);
+            n.Setup();
             nodes.Add(n);
             return n;
         }
