@@ -225,28 +225,13 @@ namespace DG.Tweening
     public static class DOTween
     {
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
-            new Tweener<float>(null, getter, setter, endValue, duration, Mathf.LerpUnclamped, AddF);
+            ShortcutExtensions.F(null, getter, setter, endValue, duration);
 
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) =>
-            new Tweener<Vector3>(null, getter, setter, endValue, duration, LerpV, AddV);
+            ShortcutExtensions.V(null, getter, setter, endValue, duration);
 
         public static Sequence Sequence() => new Sequence();
 
-        public static int Kill(object target, bool complete = false)
-        {
-            int n = 0;
-            foreach (var t in TweenEngine.active.ToArray())
-                if (!t.killed && ReferenceEquals(t.target, target))
-                {
-                    t.Kill(complete);
-                    n++;
-                }
-            return n;
-        }
-
-        internal static float AddF(float a, float b) => a + b;
-        internal static Vector3 LerpV(Vector3 a, Vector3 b, float f) => a + (b - a) * f;
-        internal static Vector3 AddV(Vector3 a, Vector3 b) => a + b;
         internal static Color LerpC(Color a, Color b, float f) =>
             new Color(a.r + (b.r - a.r) * f, a.g + (b.g - a.g) * f, a.b + (b.b - a.b) * f, a.a + (b.a - a.a) * f);
     }
@@ -296,13 +281,6 @@ namespace DG.Tweening
             t.Goto(t.Full, 1);
         }
 
-        public static void Kill(this Tween t, bool complete = false)
-        {
-            if (complete)
-                t.Complete();
-            t.Kill();
-        }
-
         public static bool IsPlaying(this Tween t) => !t.killed && t.playing;
 
         public static bool IsComplete(this Tween t) => !t.killed && t.complete;
@@ -310,11 +288,11 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        static Tweener F(object o, DOGetter<float> g, DOSetter<float> s, float end, float d) =>
-            new Tweener<float>(o, g, s, end, d, Mathf.LerpUnclamped, DOTween.AddF);
+        internal static Tweener F(object o, DOGetter<float> g, DOSetter<float> s, float end, float d) =>
+            new Tweener<float>(o, g, s, end, d, Mathf.LerpUnclamped, (a, b) => a + b);
 
-        static Tweener V(object o, DOGetter<Vector3> g, DOSetter<Vector3> s, Vector3 end, float d) =>
-            new Tweener<Vector3>(o, g, s, end, d, DOTween.LerpV, DOTween.AddV);
+        internal static Tweener V(object o, DOGetter<Vector3> g, DOSetter<Vector3> s, Vector3 end, float d) =>
+            new Tweener<Vector3>(o, g, s, end, d, (a, b, f) => a + (b - a) * f, (a, b) => a + b);
 
         static Vector3 Y(Vector3 p, float y) => new Vector3(p.x, y, p.z);
 
@@ -342,6 +320,11 @@ namespace DG.Tweening
         public static Tweener DOColor(this SpriteRenderer r, Color endValue, float duration) =>
             new Tweener<Color>(r, () => r.color, v => r.color = v, endValue, duration, DOTween.LerpC);
 
-        public static int DOKill(this Component c, bool complete = false) => DOTween.Kill(c, complete);
+        public static void DOKill(this Component c)
+        {
+            foreach (var t in TweenEngine.active.ToArray())
+                if (ReferenceEquals(t.target, c))
+                    t.Kill();
+        }
     }
 }

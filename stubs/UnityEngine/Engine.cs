@@ -265,8 +265,6 @@ namespace UnityEngine
                 {
                     WaitForSeconds _ => now >= co.resumeAt - 1e-6,
                     WaitUntil until => until.predicate(),
-                    Coroutine other => other.done,
-                    AsyncOperation op => op.isDone,
                     _ => true
                 };
             }
