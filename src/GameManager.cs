@@ -3,7 +3,6 @@ using CYDARIX.MiniGames;
 using QualaTec;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Object = UnityEngine.Object;
 
 namespace CYDARIX
 {
@@ -35,17 +34,7 @@ namespace CYDARIX
         {
             State = state;
             Debug.Log("State: " + state);
-            if (OnAfterStateChanged != null)
-            {
-                foreach (Action<State> listener in OnAfterStateChanged.GetInvocationList())
-                {
-                    // Listeners of a torn-down scene are dropped instead of called.
-                    if (listener.Target is Object o && !o)
-                        OnAfterStateChanged -= listener;
-                    else
-                        listener(state);
-                }
-            }
+            OnAfterStateChanged?.Invoke(state);
 
             switch (state)
             {

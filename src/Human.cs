@@ -73,9 +73,6 @@ namespace CYDARIX {
 
 		private void Start() {
 			_currLookDir = transform.forward;
-			// This dereferences visual before the null fallback below, so visual must already be
-			// assigned.
-			handHolyEmoji.transform.SetParent(visual.transform, true);
 
 			if (!visual) {
 				visual = GetComponentInChildren<HumanVisual>();
@@ -83,6 +80,7 @@ namespace CYDARIX {
 					Debug.LogError($"There is no visual attached to {name}", this);
 				}
 			}
+			handHolyEmoji.transform.SetParent(visual.transform, true);
 		}
 
 		public void SetCutsceneControl(bool isControlled) {
@@ -269,8 +267,8 @@ namespace CYDARIX {
 				rb.velocity, currVelTarg, 
 				ref _currVel, movementSmoothness);
 
-			// Takes dragAmount*dt off the speed each step; a negative result is not clamped.
-			rb.velocity = Vector3.ClampMagnitude(rb.velocity, rb.velocity.magnitude - dragAmount * Time.deltaTime);
+			// Takes dragAmount*dt off the speed each step, down to a stop.
+			rb.velocity = Vector3.ClampMagnitude(rb.velocity, Mathf.Max(0, rb.velocity.magnitude - dragAmount * Time.deltaTime));
 		}
 
 		void UpdateLooking(Vector3 targetVec, float strength) {

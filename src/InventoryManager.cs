@@ -10,6 +10,11 @@ namespace CYDARIX
             GameManager.OnAfterStateChanged += OnStateChanged;
         }
 
+        private void OnDestroy()
+        {
+            GameManager.OnAfterStateChanged -= OnStateChanged;
+        }
+
         private void OnStateChanged(State state)
         {
             if (state != State.Loaded || !LevelData.Instance) return;

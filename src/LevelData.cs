@@ -29,17 +29,23 @@ namespace CYDARIX
         }
         public Sprite[] customStartEmojis;
         public DebugEventExecuter[] debugEvents;
+        private Action<State> _onStateChanged;
 
         protected override void Awake()
         {
             base.Awake();
-            GameManager.OnAfterStateChanged += (s) =>
+            GameManager.OnAfterStateChanged += _onStateChanged = (s) =>
             {
                 if (s == State.Loaded)
                 {
                     FillDebugEvents();
                 }
             };
+        }
+
+        private void OnDestroy()
+        {
+            GameManager.OnAfterStateChanged -= _onStateChanged;
         }
 
         /// <summary>

@@ -28,13 +28,14 @@ namespace CYDARIX
         [Header("Button")]
         public bool isUnlockEverythingButton;
         public string customString;
+        private System.Action<State> _onStateChanged;
 
 
         private void Awake()
         {
             // Emojis are added each time the state changes to Loaded, and only for unlocked
             // buttons.
-            GameManager.OnAfterStateChanged += (s =>
+            GameManager.OnAfterStateChanged += _onStateChanged = (s =>
             {
                 if (s != State.Loaded)
                     return;
@@ -48,6 +49,11 @@ namespace CYDARIX
                     bubble.AddEmojiToContainer(emoji);
                 }
             });
+        }
+
+        private void OnDestroy()
+        {
+            GameManager.OnAfterStateChanged -= _onStateChanged;
         }
         public void UpdateIsLocked()
         {

@@ -6,6 +6,7 @@ namespace CYDARIX
     {
         public bool inverse;
         private Transform _cam;
+        private System.Action<State> _onStateChanged;
 
         private void Awake()
         {
@@ -15,13 +16,18 @@ namespace CYDARIX
                 _cam = StaticInstance<CameraManager>.Instance.cam.transform;
             }
 
-            GameManager.OnAfterStateChanged += (state =>
+            GameManager.OnAfterStateChanged += _onStateChanged = (state =>
             {
                 if (state == State.Loaded)
                 {
                     _cam = StaticInstance<CameraManager>.Instance.cam.transform;
                 }
             });
+        }
+
+        private void OnDestroy()
+        {
+            GameManager.OnAfterStateChanged -= _onStateChanged;
         }
 
         private void LateUpdate()

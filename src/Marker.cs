@@ -23,18 +23,24 @@ namespace CYDARIX
         private Vector3 _currNpcPos;
 
         private float _currSelection;
+        private System.Action<State> _onStateChanged;
 
         void Awake()
         {
             // The camera is cached only once the state reaches Loaded; until then LateUpdate does
             // nothing.
-            GameManager.OnAfterStateChanged += (state =>
+            GameManager.OnAfterStateChanged += _onStateChanged = (state =>
             {
                 if (state == State.Loaded)
                 {
                     _cam = StaticInstance<CameraManager>.Instance;
                 }
             });
+        }
+
+        private void OnDestroy()
+        {
+            GameManager.OnAfterStateChanged -= _onStateChanged;
         }
 
         // Start is called before the first frame update

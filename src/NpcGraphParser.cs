@@ -19,6 +19,7 @@ namespace CYDARIX
         public DialogueGraph graph;
         private DialogueGraph _graph;
         [HideInInspector] public Npc npc;
+        private System.Action<State> _onStateChanged;
 
         public bool IsParsing { get; private set; }
         public bool IsWaitingForParsing { get; private set; }
@@ -31,7 +32,7 @@ namespace CYDARIX
 
             // Registers with ParserManager once the game reaches the Loaded state, since the
             // manager may not be ready during Awake.
-            GameManager.OnAfterStateChanged += (s) =>
+            GameManager.OnAfterStateChanged += _onStateChanged = (s) =>
             {
                 if (s == State.Loaded)
                 {
@@ -42,6 +43,7 @@ namespace CYDARIX
 
         private void OnDestroy()
         {
+            GameManager.OnAfterStateChanged -= _onStateChanged;
             // The manager may be destroyed first during scene teardown.
             if (!ParserManager.Instance) return;
             ParserManager.Instance.RemoveParser(this);
@@ -97,7 +99,7 @@ namespace CYDARIX
 
             // The waiting flag is cleared only if no other request on the stack belongs to this
             // parser.
-            if (ParserManager.Instance.ParsingStack.OfType<ParseRequest>().All((x) => x.Parser != this && x != req))
+            if (ParserManager.Instance.ParsingStack.OfType<ParseRequest>().All((x) => x.Parser != this || x == req))
             {
                 IsWaitingForParsing = false;
             }
@@ -276,7 +278,7 @@ namespace CYDARIX
             }
             else
             {
-                Debug.LogError($"The request at the top named {(ParserManager.Instance.ParsingStack.Peek() as ParseRequest).Parser.gameObject.name} is not me: {gameObject.name}Someone interrupted the stack while this object was parsed...", this);
+                Debug.LogError($"The request at the top named {ParserManager.Instance.ParsingStack.Peek().Name} is not me: {gameObject.name}Someone interrupted the stack while this object was parsed...", this);
                 yield return WaitYourTurn(req);
                 ParserManager.Instance.PopStack();
             }

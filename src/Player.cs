@@ -9,6 +9,7 @@ namespace CYDARIX
         [SerializeField] public PlayerNetController netController;
 
         private CameraManager _cam;
+        private System.Action<State> _onStateChanged;
 
         protected override void Awake()
         {
@@ -16,13 +17,18 @@ namespace CYDARIX
             talker = GetComponent<Talker>();
             human = GetComponent<Human>();
 
-            GameManager.OnAfterStateChanged += (s) =>
+            GameManager.OnAfterStateChanged += _onStateChanged = (s) =>
             {
                 if (s == State.Loaded)
                 {
                     _cam = CameraManager.Instance;
                 }
             };
+        }
+
+        private void OnDestroy()
+        {
+            GameManager.OnAfterStateChanged -= _onStateChanged;
         }
 
         private void Update()

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using DG.Tweening;
 using CYDARIX;
 using UnityEngine;
@@ -87,8 +88,8 @@ namespace CYDARIX
                     var result = Physics.OverlapSphere(circle.transform.position, radius, layerMask);
                     if (result.Length > 0)
                     {
-                        // Only the first overlap hit is examined.
-                        var detected = result[0].gameObject.GetComponent<Npc>();
+                        // Every overlap hit is examined for the target.
+                        var detected = result.Select(r => r.gameObject.GetComponent<Npc>()).FirstOrDefault(n => n && n.human == targetHuman);
                         if (detected && detected.human == targetHuman)
                         {
                             success = true;

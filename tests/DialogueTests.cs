@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using CYDARIX;
+using CYDARIX.Timeline;
 using CYDARIX.Objects;
 using EZCameraShake;
 using Example;
@@ -70,6 +71,7 @@ namespace Tests
             Assert.Equal((Eyes.Dot, Mouths.Happy), (face.currEye, face.currMouth));
             Assert.Same(Player.Instance.human.visual.headTrans, bob.human.lookedTrans);
             Assert.Null(CameraManager.Instance.currentFocusTrans);
+            Assert.False(bob.graphParser.IsWaitingForParsing);
             Assert.True(KeyboardCanvas.Instance.isOpen);
             Assert.True(facing, "Bob's line should sit on the player's side (x < 3)");
         }
@@ -168,6 +170,15 @@ namespace Tests
             Assert.Equal(new[] { "star", "moon" }, Sounds(o));
             Session.Run("tap", "wait 2");
             Assert.Empty(Stack());
+
+            // A line ended by a cutscene: Fay's graph ends under the cutscene's request, then pops in turn.
+            Session.Run("event 1", "wait 2.5");
+            CutsceneManager.Instance.PlayCutscene(Object.FindObjectOfType<CutsceneController>().Director.playableAsset);
+            Session.Run("wait 4");
+            Assert.Empty(Stack());
+            GameManager.Instance.OpenLevel(2);
+            Session.Run("wait 3");
+            Assert.True(LevelData.Instance && Session.StateListenersLive());
         }
 
         [Fact]
@@ -312,6 +323,11 @@ namespace Tests
             Session.ToLevel(1);
             var bob = Npc("Bob").human;
             var visual = bob.visual;
+            var copy = Object.Instantiate(bob.gameObject).GetComponent<Human>();
+            copy.visual = null;
+            Session.Run("wait 0.1");
+            Assert.Same(copy.GetComponentInChildren<HumanVisual>(), copy.visual);
+            Assert.Same(copy.visual.transform, copy.handHolyEmoji.transform.parent);
             Assert.Contains("error: There is no HumanVisual in prefab", Session.Capture(() => bob.SpawnVisual(new GameObject("Empty"))));
             Assert.Same(visual, bob.visual);
             bob.SpawnVisual(visual.gameObject);

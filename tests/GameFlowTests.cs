@@ -178,6 +178,7 @@ namespace Tests
             Assert.All(new[] { "anim Net catched", "effect Confetti", "anim Holy Emoji IsOpen=true", "State: Win" }, l => Assert.Contains(l, output));
             Assert.Equal(2, GameManager.Instance.MaxLevel);
             Assert.True(LobbyManager.Instance && !Named<LobbyButton>("Button 2").isLocked);
+            Assert.True(Session.StateListenersLive());
         }
 
         [Fact]

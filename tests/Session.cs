@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using CYDARIX;
 using Example;
 
 namespace Tests
@@ -32,6 +35,13 @@ namespace Tests
             }
             return output.ToString();
         }
+
+        /// <summary>
+        /// Every listener of the game's state event belongs to a live object: none outlives its scene.
+        /// </summary>
+        public static bool StateListenersLive() =>
+            ((Delegate)typeof(GameManager).GetField(nameof(GameManager.OnAfterStateChanged), BindingFlags.Static | BindingFlags.NonPublic)
+                .GetValue(null)).GetInvocationList().All(l => l.Target is UnityEngine.Object o && o);
 
         /// <summary>
         /// From the lobby into level 1 (or 2, after the unlock-everything button), then the centre on Bob (or Dan).

@@ -13,6 +13,7 @@ namespace CYDARIX.Timeline
     public class CutsceneController : MonoBehaviour, INotificationReceiver
     {
         private CutsceneRequest _request;
+        private System.Action<State> _onStateChanged;
 
         public bool IsPlaying { get; private set; }
 
@@ -24,13 +25,18 @@ namespace CYDARIX.Timeline
             Director.stopped += OnStopped;
             // Registration with the cutscene manager waits for the Loaded state instead of running
             // here in Awake.
-            GameManager.OnAfterStateChanged += (s) =>
+            GameManager.OnAfterStateChanged += _onStateChanged = (s) =>
             {
                 if (s == State.Loaded)
                 {
                     StaticInstance<CutsceneManager>.Instance.AddCutsceneController(this);
                 }
             };
+        }
+
+        private void OnDestroy()
+        {
+            GameManager.OnAfterStateChanged -= _onStateChanged;
         }
 
         public void Play()

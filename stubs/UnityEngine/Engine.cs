@@ -57,6 +57,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            // Play ends as in Unity: every live object is destroyed (OnDestroy) before the world is emptied.
+            foreach (var go in objects.Where(o => o.transform.parent is null).ToList())
+                DestroyNow(go);
             foreach (var go in objects)
                 go.destroyed = true;
             foreach (var c in all.Concat(pending))
